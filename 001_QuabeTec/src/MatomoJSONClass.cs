@@ -149,13 +149,15 @@ namespace QuabeTec
         }
 
         /// <summary>
-        /// Never filled in automatically: dimension9 takes whatever was set here before InitDefaut
-        /// ran, which is null when the constructor runs it.
+        /// Read from the registry on first access, like the other cached getters, and sent as
+        /// dimension9.
         /// </summary>
         public string DirectXVersion
         {
             get
             {
+                if (string.IsNullOrEmpty(_DirectXVersion))
+                    _DirectXVersion = GetDirectXVersion();
                 return _DirectXVersion;
             }
             set

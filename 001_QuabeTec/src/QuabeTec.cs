@@ -253,7 +253,7 @@ namespace QuabeTec {
         /// <param name="attributesAEnlever">Attributs à enlever</param>
         /// <returns>Attributs du fichier sans les attributs à enlever</returns>
 
-        public static FileAttributes EnleverAttributs(FileAttributes attributs, FileAttributes attributesAEnlever) {
+        public static FileAttributes EnleverAttributs(this FileAttributes attributs, FileAttributes attributesAEnlever) {
             return attributs & ~attributesAEnlever;
         }
 
