@@ -36,6 +36,7 @@ namespace SvcSoMatomo
 		IsZippedJSONOn,
 		IsZippedJSONOff,
 		IsEncryptedJSONOn,
+		IsEncryptedJSONOff,
 		IsTraceInfoOn,
 		IsTraceInfoOff,
 		IsTraceErrorOn,
@@ -164,8 +165,7 @@ namespace SvcSoMatomo
         /// </summary>
         protected override void OnCustomCommand(int command)
         {
-            // Codes 136 to 139, the zipped and encrypted switches, and any unknown code fall
-            // through without action.
+            // Any unknown code falls through without action.
             switch (command)
             {
                 case (int)CustomCommands.SendJSON:
@@ -182,6 +182,28 @@ namespace SvcSoMatomo
                 case (int)CustomCommands.LoadINI:
                     {
                         QuabeTec.LoadINI();
+                    }
+                    break;
+
+                // Switch how the queued files are read
+                case (int)CustomCommands.SetIsZippedJSONOn:
+                    {
+                        QuabeTec.SetIsZippedJSONOn();
+                    }
+                    break;
+                case (int)CustomCommands.SetIsZippedJSONOff:
+                    {
+                        QuabeTec.SetIsZippedJSONOff();
+                    }
+                    break;
+                case (int)CustomCommands.SetIsEncryptedJSONOn:
+                    {
+                        QuabeTec.SetIsEncryptedJSONOn();
+                    }
+                    break;
+                case (int)CustomCommands.SetIsEncryptedJSONOff:
+                    {
+                        QuabeTec.SetIsEncryptedJSONOff();
                     }
                     break;
 

@@ -38,7 +38,7 @@ namespace SvcSoMatomo
             return chaineFinale;
         }
 
-        public static FileAttributes EnleverAttributs(FileAttributes attributs, FileAttributes attributesAEnlever)
+        public static FileAttributes EnleverAttributs(this FileAttributes attributs, FileAttributes attributesAEnlever)
         {
             return attributs & ~attributesAEnlever;
         }

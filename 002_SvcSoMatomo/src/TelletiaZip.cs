@@ -5,6 +5,7 @@ using System.IO.Compression;
 using System.Reflection;
 using System.Collections.Generic;
 using System.Linq;
+using QuabeTec;
 
 namespace SvcSoMatomo
 {

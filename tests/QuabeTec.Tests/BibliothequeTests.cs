@@ -29,7 +29,7 @@ namespace QuabeTec.Tests
         /// </summary>
         public static string NouveauDossier()
         {
-            string dossier = Path.Combine(Path.GetTempPath(), "SoMatomoTests", Guid.NewGuid().ToString("N"));
+            string dossier = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "SoMatomoTests", Guid.NewGuid().ToString("N"))).FullName;
             Assert.Equal(0, DLLMatomo.DLLMatomo_SetDossierJSONMatomo(dossier));
             DLLMatomo.DLLMatomo_SetFichierJSONMatomo("SoMatomo.json");
             DLLMatomo.DLLMatomo_SetJSONExtension(".json");
