@@ -37,6 +37,7 @@ namespace QuabeTec.Tests
             DLLMatomo.DLLMatomo_SetIsEncryptedJSON(false);
             DLLMatomo.DLLMatomo_SetIsSuppressionTempPrecedent(true);
             DLLMatomo.DLLMatomo_SetConfig("1");
+            DLLMatomo.DLLMatomo_SetDossierExecutable(Path.GetDirectoryName(typeof(JSONMatomo).Assembly.Location));
             DLLMatomo.DLLMatomo_ClearJSON();
             return dossier;
         }

@@ -87,7 +87,7 @@ namespace QuabeTec.Tests
             _Service.Arreter();
         }
 
-        private static void EcrireINI(string url, string dossierJSON, params string[] autresCles)
+        internal static void EcrireINI(string url, string dossierJSON, params string[] autresCles)
         {
             File.WriteAllLines(FichierINI, new[] { "[Matomo]", "URL=" + url, "DossierJSON=" + dossierJSON, "IntervalleEnvoi=3600" }.Concat(autresCles));
         }
@@ -95,7 +95,7 @@ namespace QuabeTec.Tests
         /// <summary>
         /// Une session de la bibliothèque, fermée sans demande d'envoi : un fichier dans la file.
         /// </summary>
-        private static void Session(string titre)
+        internal static void Session(string titre)
         {
             DLLMatomo.DLLMatomo_AddRequestJSONSetTitreEntier(titre);
             Assert.Equal(0, DLLMatomo.DLLMatomo_AddRequestJSONEndSansEnvoiJSON());
@@ -106,7 +106,7 @@ namespace QuabeTec.Tests
             return Directory.GetFiles(_Dossier, "*.json");
         }
 
-        private static string Log()
+        internal static string Log()
         {
             return File.Exists(FichierLog) ? File.ReadAllText(FichierLog) : string.Empty;
         }
