@@ -185,7 +185,7 @@ namespace QuabeTec
         /// </summary>
         public bool ExportJSONTemp()
         {
-            if (IsSuppressionTempPrecedent && _DernierFichierTemp != null && File.Exists(_DernierFichierTemp))
+            if (IsSuppressionTempPrecedent && File.Exists(_DernierFichierTemp))
                 File.Delete(_DernierFichierTemp);
             string nomFichierTemp = Path.Combine(DossierJSONMatomo, string.Format("{0}_{1:yyyyMMdd_HHmmss_fffffff}{2}", Path.GetFileNameWithoutExtension(FichierJSONMatomo), DateTime.Now, JSONExtension));
             bool isOK = ExportJSONFichier(nomFichierTemp);
@@ -312,10 +312,7 @@ namespace QuabeTec
         /// </summary>
         public string GetServicePath()
         {
-            string sortie;
-            if (ExecuterSC("qc " + NOM_SERVICE, out sortie) != 0) return string.Empty;
-            string ligne = LireLignes(sortie).FirstOrDefault(l => l.StartsWith("BINARY_PATH_NAME"));
-            return ligne == null ? string.Empty : ligne.Substring(ligne.IndexOf(':') + 1).Trim().Trim('"');
+            return LireChampSC("qc", "BINARY_PATH_NAME").Trim('"');
         }
 
         public bool IsCreateService()
@@ -363,10 +360,7 @@ namespace QuabeTec
         /// </summary>
         private string GetEtatService()
         {
-            string sortie;
-            if (ExecuterSC("query " + NOM_SERVICE, out sortie) != 0) return string.Empty;
-            string ligne = LireLignes(sortie).FirstOrDefault(l => l.StartsWith("STATE"));
-            return ligne == null ? string.Empty : ligne.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries).Last();
+            return LireChampSC("query", "STATE").Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries).LastOrDefault() ?? string.Empty;
         }
 
         private void ExecuterCommandeService(CustomCommands commande)
@@ -405,9 +399,16 @@ namespace QuabeTec
             }
         }
 
-        private static IEnumerable<string> LireLignes(string sortie)
+        /// <summary>
+        /// The value after ':' of the line "champ : valeur" that "sc.exe commande SvcSoMatomo"
+        /// prints, "" when sc.exe refuses or prints no such line.
+        /// </summary>
+        private static string LireChampSC(string commande, string champ)
         {
-            return sortie.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries).Select(l => l.Trim());
+            string sortie;
+            if (ExecuterSC(commande + " " + NOM_SERVICE, out sortie) != 0) return string.Empty;
+            string ligne = sortie.Split('\r', '\n').Select(l => l.Trim()).FirstOrDefault(l => l.StartsWith(champ));
+            return ligne == null ? string.Empty : ligne.Substring(ligne.IndexOf(':') + 1).Trim();
         }
         #endregion
     }
