@@ -186,7 +186,7 @@ namespace SvcSoMatomo
             bool autorisationDesuppression = false;
             List<string> lstChaine = new List<string>();
             if (DicIni.ContainsKey(section))
-                lstChaine = DicIni[section];
+                lstChaine = new List<string>(DicIni[section]);
 
             for (int i = lstChaine.Count - 1; i >= 0; --i)
             {
@@ -247,7 +247,7 @@ namespace SvcSoMatomo
 
                 for (int i = 0; i < lstSection.Count; i++)
                 {
-                    if (lstSection[i].ToUpper().StartsWith(string.Format("{0}=", identifiant.ToUpper())))
+                    if (lstSection[i].Trim().ToUpper().StartsWith(string.Format("{0}=", identifiant.ToUpper())))
                     {
                         lstSection[i] = string.Format("{0}={1}", identifiant, valeur);
                         trouve = true;
@@ -363,7 +363,7 @@ namespace SvcSoMatomo
                 }
 
                 // Créer l'arborescence en cas de besoin
-                string repertoire = Path.GetDirectoryName(nomCompletFichierINI);
+                string repertoire = Path.GetDirectoryName(Path.GetFullPath(nomCompletFichierINI));
                 Directory.CreateDirectory(repertoire);
 
                 // Créer le fichier INI
@@ -442,7 +442,7 @@ namespace SvcSoMatomo
             int idxIni;
             int idxDebutSection;
             int idxProchaineSection;
-            int idxFinSection;
+            int idxFinSection = -1;
             int taille ;
             string nomSection;
             string nomSectionProchaine;
@@ -452,14 +452,15 @@ namespace SvcSoMatomo
                 sectionName = _LstSection[i];
                 nomSection = string.Format("[{0}]", sectionName);
                 stringList = new List<string>();
-                idxIni = lstINI.IndexOf(nomSection);
+                // l'entête est cherchée, sans ses espaces, après la section précédente
+                idxIni = lstINI.FindIndex(idxFinSection + 1, x => x.Trim() == nomSection);
 
                 // on cherche le prochain nom de section
                 idxProchaineSection = -1;
                 if (i < _LstSection.Count - 1)
                 {
                     nomSectionProchaine = string.Format("[{0}]", _LstSection[i + 1]);
-                    idxProchaineSection = lstINI.IndexOf(nomSectionProchaine);
+                    idxProchaineSection = lstINI.FindIndex(idxIni + 1, x => x.Trim() == nomSectionProchaine);
 
                 }
 
@@ -485,7 +486,11 @@ namespace SvcSoMatomo
                     stringList.RemoveAt(stringList.Count - 1);
                 }
 
-                DicIni.Add(sectionName, stringList);
+                // une section en double est ajoutée à la première
+                if (DicIni.ContainsKey(sectionName))
+                    DicIni[sectionName].AddRange(stringList);
+                else
+                    DicIni.Add(sectionName, stringList);
             }
         }
 
@@ -514,7 +519,7 @@ namespace SvcSoMatomo
 
             if (SectionExists(ancienNom))
             {
-                if (SectionExists(nouveauNom))
+                if (SectionExists(nouveauNom) && !DicIni.Comparer.Equals(ancienNom, nouveauNom))
                 {
                     EraseSection(nouveauNom);
                 }
@@ -537,7 +542,8 @@ namespace SvcSoMatomo
             DicIni = DicIni
                 .Select(x => new KeyValuePair<string, List<string>>(x.Key.Replace(chaineARemplacer, chaineRemplacement),
                                                                     x.Value))
-                .ToDictionary(x => x.Key, x => x.Value);
+                .GroupBy(x => x.Key, DicIni.Comparer)
+                .ToDictionary(x => x.Key, x => x.SelectMany(y => y.Value).ToList(), DicIni.Comparer);
 
         }
 

@@ -84,9 +84,9 @@ namespace SvcSoMatomo
                 {
                     foreach (var fichierAExtraire in archive.Entries)
                     {
-                        // && short-circuits: after the first failed entry, the remaining entries
-                        // are not extracted at all and the result stays false.
-                        retour = retour && UnZipFichier(fichierAExtraire, dossierRacineDestination, overwriteMethod);
+                        // Every entry is extracted, even after a failed one; the result stays
+                        // false once an entry has failed.
+                        retour = UnZipFichier(fichierAExtraire, dossierRacineDestination, overwriteMethod) && retour;
                     }
                 }
 
@@ -117,10 +117,10 @@ namespace SvcSoMatomo
                 {
                     foreach (var fichierAExtraire in archive.Entries)
                     {
-                        // Uses Name, so folder parts are dropped: "sub/a.txt" with root C:\out is
-                        // listed as C:\out\a.txt. A directory entry has an empty Name and yields
-                        // the root itself. On error, the entries gathered so far are returned.
-                        liste.Add(Path.Combine(dossierRacineDestination, fichierAExtraire.Name));
+                        // Uses FullName, so "sub/a.txt" with root C:\out is listed under C:\out\sub,
+                        // where ExtractToDirectory writes it; a directory entry yields its folder.
+                        // On error, the entries gathered so far are returned.
+                        liste.Add(Path.Combine(dossierRacineDestination, fichierAExtraire.FullName));
                     }
                 }
 
@@ -202,10 +202,14 @@ namespace SvcSoMatomo
                     throw new IOException("Entree hors du dossier de destination : " + zipFichierAExtraire.FullName);
 
                 // Create directory if not exist
-                string directoryName = Path.GetDirectoryName(completeFileName);
+                string directoryName = Path.GetDirectoryName(Path.GetFullPath(completeFileName));
                 // Needed for entries under subfolders; does nothing when the folder already
                 // exists.
                 Directory.CreateDirectory(directoryName);
+
+                // A directory entry has an empty Name: the folder just created is all it holds.
+                if (string.IsNullOrEmpty(zipFichierAExtraire.Name))
+                    return true;
 
                 // ExtractToFile simply overwrites existing files, if they are there.
                 // There are 3 scenarios :
@@ -290,8 +294,9 @@ namespace SvcSoMatomo
                 // Verifier si le fichier existe deja dans l'archive, sur requete du client.
                 using (ZipArchive archive = ZipFile.Open(fichierZip, packageArchiveMode))
                 {
-                    // Check if the file exists in archive
-                    var fichierExistant = archive.Entries.Where(f => f.Name == Path.GetFileName(fichierArchive)).FirstOrDefault();
+                    // Check if the file exists in archive; a new archive (Create mode) cannot list
+                    // its entries and holds none.
+                    var fichierExistant = packageArchiveMode == ZipArchiveMode.Create ? null : archive.Entries.Where(f => f.Name == Path.GetFileName(fichierArchive)).FirstOrDefault();
                     // The old entry is found by file name only, so "a/x.json" replaces an existing
                     // "b/x.json". Only the first match is removed.
                     if (fichierExistant != null)
@@ -748,13 +753,12 @@ namespace SvcSoMatomo
         /// </summary>
         public static bool SetUpdateInfoToFichierJSONZip<T>(T infoAffaireDocument, string nomFichierInfoZip, string nomFichierInfo, bool isMiseAttributCache, bool isGestionSauvegarde, string extensionSauvegardeV1 = ".old", string extensionSauvegardeV2 = ".bak")
         {
-            // Returns false on any exception. That includes a path with no folder part, because
-            // GetDirectoryName gives an empty string and CreateDirectory throws. Backups, when the
-            // zip exists and isGestionSauvegarde is set, follow two rules. The first time,
-            // info.zip is copied to info.zip.old and then updated in place, so its other entries
-            // are kept. Later, File.Replace moves info.zip into info.zip.old and the previous .old
-            // into info.zip.bak, deleting info.zip. The update then rebuilds the zip holding only
-            // this entry.
+            // Returns false on any exception. A path with no folder part is taken in the current
+            // folder. Backups, when the zip exists and isGestionSauvegarde is set, follow two
+            // rules. The first time, info.zip is copied to info.zip.old. Later, File.Replace
+            // moves info.zip into info.zip.old and the previous .old into info.zip.bak, and the
+            // new .old is copied back to info.zip. Either way info.zip is then updated in place,
+            // so its other entries are kept.
             bool retour = false;
             try
             {
@@ -762,7 +766,7 @@ namespace SvcSoMatomo
                 string chaineJSON = TelletiaJSON.GetJSONFromObjet(infoAffaireDocument);
 
                 // Si le dossier n'existe pas, on le crée
-                string dossier = Path.GetDirectoryName(nomFichierInfoZip);
+                string dossier = Path.GetDirectoryName(Path.GetFullPath(nomFichierInfoZip));
                 Directory.CreateDirectory(dossier);
 
                 // Gerer la sauvegarde si mode selectionné
@@ -773,7 +777,10 @@ namespace SvcSoMatomo
                     {
                         // Backup existing file
                         if (File.Exists(nomFichierInfoZip + extensionSauvegardeV1))
+                        {
                             File.Replace(nomFichierInfoZip, nomFichierInfoZip + extensionSauvegardeV1, nomFichierInfoZip + extensionSauvegardeV2);
+                            File.Copy(nomFichierInfoZip + extensionSauvegardeV1, nomFichierInfoZip);
+                        }
                         else
 
                             File.Copy(nomFichierInfoZip, nomFichierInfoZip + extensionSauvegardeV1);
