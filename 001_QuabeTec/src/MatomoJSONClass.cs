@@ -170,7 +170,7 @@ namespace QuabeTec
         #region Date Matomo
         public string GetDatePourMatomo()
         {
-            return DateTime.Now.ToString("yyyy/MM/dd");
+            return DateTime.Now.ToString("yyyy/MM/dd", System.Globalization.CultureInfo.InvariantCulture);
         }
         #endregion
 
@@ -402,9 +402,9 @@ namespace QuabeTec
         }
 
         /// <summary>
-        /// Unlike the other WMI helpers this one has no try/catch, so a WMI failure goes out of
-        /// InitDefaut and the constructor. The HashSet merges identical descriptions, and the order
-        /// they are joined in is not fixed.
+        /// Like the other WMI helpers, a WMI failure is written to the console and gives the
+        /// descriptions read so far. The HashSet merges identical descriptions, and the order they
+        /// are joined in is not fixed.
         /// </summary>
         public static HashSet<string> GetEnsembleDesCartesGraphiques()
         {
@@ -414,20 +414,27 @@ namespace QuabeTec
 
             string query = "SELECT * FROM Win32_DisplayConfiguration";
 
-            using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(query))
+            try
             {
-                // Exécution de la requête et parcours des résultats
-                foreach (ManagementObject videoController in searcher.Get())
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(query))
                 {
-                    // Récupération de la description de la carte graphique
-                    string description = videoController["Description"] as string;
-
-                    // Si la description n'est pas nulle, l'ajouter à la liste
-                    if (!string.IsNullOrEmpty(description))
+                    // Exécution de la requête et parcours des résultats
+                    foreach (ManagementObject videoController in searcher.Get())
                     {
-                        res.Add(description);
+                        // Récupération de la description de la carte graphique
+                        string description = videoController["Description"] as string;
+
+                        // Si la description n'est pas nulle, l'ajouter à la liste
+                        if (!string.IsNullOrEmpty(description))
+                        {
+                            res.Add(description);
+                        }
                     }
                 }
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("Erreur lors de la récupération des cartes graphiques : " + ex.Message);
             }
 
             return res;

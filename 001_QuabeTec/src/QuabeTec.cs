@@ -476,7 +476,9 @@ namespace QuabeTec {
             bool isOK = false;
             try {
                 string chaineJSON = GetJSONFromObjet<T>(objet);
-                string chemin = Path.GetDirectoryName(nomFichierInfo);
+                // Objet nul ou non sérialisable : le fichier existant est gardé
+                if (string.IsNullOrEmpty(chaineJSON)) return isOK;
+                string chemin = Path.GetDirectoryName(Path.GetFullPath(nomFichierInfo));
                 Directory.CreateDirectory(chemin);
                 if (File.Exists(nomFichierInfo)) {
                     File.Delete(nomFichierInfo);

@@ -74,8 +74,8 @@ namespace QuabeTec
                     {
                         // FullName est le nom complet du fichier stocké dans l'archive
                         // Si le chemin contient des sous-dossiers, les sous-dossiers sont extraits
-
-                        retour = retour && UnZipFichier(x, dossierRacineDestination, overwriteMethod);
+                        // Chaque entrée est extraite, même après un échec, qui rend le retour faux
+                        retour = UnZipFichier(x, dossierRacineDestination, overwriteMethod) && retour;
                     }
                 }
             }
@@ -106,11 +106,10 @@ namespace QuabeTec
                 {
                     foreach (ZipArchiveEntry x in archive.Entries)
                     {
-                        // Only the entry's file name is joined to the folder, so sub-folders are
-                        // dropped and two entries with the same name give the same path twice.
-                        // Folder entries have an empty Name and yield the folder path itself. On
+                        // The entry's full name is joined to the folder, so sub-folders are kept
+                        // as ExtractToDirectory writes them; folder entries yield their folder. On
                         // error the list gathered so far is returned.
-                        retour.Add(Path.Combine(dossierRacineDestination, x.Name));
+                        retour.Add(Path.Combine(dossierRacineDestination, x.FullName));
                     }
                 }
             }
@@ -183,10 +182,13 @@ namespace QuabeTec
                     throw new IOException("L'entrée sort du dossier de destination : " + zipFichierAExtraire.FullName);
                 }
 
-                string dossierCrible = Path.GetDirectoryName(nomFichier);
+                string dossierCrible = Path.GetDirectoryName(Path.GetFullPath(nomFichier));
                 // Creates every missing folder named in the entry path, so entries stored under
                 // sub-folders can be written.
                 Directory.CreateDirectory(dossierCrible);
+
+                // Une entrée de dossier (Name vide) n'a que le dossier, créé ci-dessus
+                if (string.IsNullOrEmpty(zipFichierAExtraire.Name)) return true;
 
                 switch (overwriteMethod)
                 {
@@ -274,8 +276,9 @@ namespace QuabeTec
                 using (ZipArchive archive = ZipFile.Open(fichierZip, modeArchivage))
                 {
                     // The old entry is matched by file name only; only the first match is removed
-                    // before the new one is added under the full fichierArchive path.
-                    ZipArchiveEntry a = archive.Entries.Where(f => f.Name == Path.GetFileName(fichierArchive)).FirstOrDefault();
+                    // before the new one is added under the full fichierArchive path. A new
+                    // archive (Create mode) cannot list its entries and holds none.
+                    ZipArchiveEntry a = modeArchivage == ZipArchiveMode.Create ? null : archive.Entries.Where(f => f.Name == Path.GetFileName(fichierArchive)).FirstOrDefault();
                     if (a != null)
                     {
                         a.Delete();
@@ -665,10 +668,8 @@ namespace QuabeTec
                 string json = TelletiaJSON.GetJSONFromObjet<T> (infoAffaireDocument);
 
                 // S'assurer de la création du dossier s'il n'existe pas
-                string dossierFichierInfo = Path.GetDirectoryName(nomFichierInfoZip);
-                // GetDirectoryName returns an empty string for a bare file name, and
-                // CreateDirectory throws on that; the exception is caught and the method returns
-                // false.
+                // A bare file name is taken in the current folder.
+                string dossierFichierInfo = Path.GetDirectoryName(Path.GetFullPath(nomFichierInfoZip));
                 Directory.CreateDirectory(dossierFichierInfo);
 
                 // S'il existe on sauvegarde l'info sous le nom V1
@@ -677,9 +678,9 @@ namespace QuabeTec
                     if (isGestionSauvegarde)
                     {
                         // The current file becomes the V1 copy and the previous V1 becomes V2.
-                        // File.Replace consumes the main file, so the write that follows finds no
-                        // archive and starts a new one holding only this entry.
-                        if (File.Exists(nomFichierInfoZip + extensionSauvegardeV1)) File.Replace(nomFichierInfoZip, nomFichierInfoZip + extensionSauvegardeV1, nomFichierInfoZip + extensionSauvegardeV2);
+                        // File.Replace consumes the main file, so it is copied back from V1 and
+                        // the write that follows keeps the archive's other entries.
+                        if (File.Exists(nomFichierInfoZip + extensionSauvegardeV1)) { File.Replace(nomFichierInfoZip, nomFichierInfoZip + extensionSauvegardeV1, nomFichierInfoZip + extensionSauvegardeV2); File.Copy(nomFichierInfoZip + extensionSauvegardeV1, nomFichierInfoZip); }
                         else File.Copy(nomFichierInfoZip, nomFichierInfoZip + extensionSauvegardeV1);
                     }
                 }

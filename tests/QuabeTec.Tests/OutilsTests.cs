@@ -77,6 +77,28 @@ namespace QuabeTec.Tests
         }
 
         [Fact]
+        public void Zip_Bibliotheque_ExtraitToutListeLesCheminsEtGardeLesEntreesAuxSauvegardes()
+        {
+            string fichierZip = NouvelleArchive(), destination = Path.Combine(_Dossier, "dest");
+            Assert.True(TelletiaZip.UnzipToutFichier(fichierZip, destination));
+            Assert.True(File.Exists(Path.Combine(destination, "b.txt")));
+            Assert.All(TelletiaZip.GetListeFichiersDestinationZip(fichierZip, destination), f => Assert.True(File.Exists(f) || Directory.Exists(f)));
+            string occupee = Path.Combine(_Dossier, "occupee");
+            Directory.CreateDirectory(Path.Combine(occupee, "sous", "a.txt"));
+            Assert.False(TelletiaZip.UnzipToutFichier(fichierZip, occupee));
+            Assert.True(File.Exists(Path.Combine(occupee, "b.txt")));
+            Assert.True(TelletiaZip.UnzipUnFichier(fichierZip, "b.txt", ""));
+
+            string nouveauZip = Path.Combine(_Dossier, "nouveau.zip");
+            Assert.True(TelletiaZip.ZipFichierRemplace(Path.Combine(destination, "b.txt"), "b.txt", nouveauZip));
+            Assert.True(TelletiaZip.SetUpdateInfoToFichierJSONZip("v0", nouveauZip, "info.json", false, true));
+            Assert.True(TelletiaZip.SetUpdateInfoToFichierJSONZip("v1", nouveauZip, "info.json", false, true));
+            Assert.True(TelletiaZip.IsFileExistInZip(nouveauZip, "b.txt"));
+            Assert.Equal("\"v1\"", TelletiaZip.GetTexteInfoFromFichierJSONZip(nouveauZip, "info.json"));
+            Assert.Equal("\"v0\"", TelletiaZip.GetTexteInfoFromFichierJSONZip(nouveauZip + ".old", "info.json"));
+        }
+
+        [Fact]
         public void Zip_Service_ExtraitToutListeLesCheminsEtGardeLesEntreesAuxSauvegardes()
         {
             string fichierZip = NouvelleArchive(), destination = Path.Combine(_Dossier, "dest");
@@ -96,6 +118,15 @@ namespace QuabeTec.Tests
             Assert.True(ZipService.IsFileExistInZip(nouveauZip, "b.txt"));
             Assert.Equal("\"v1\"", ZipService.GetTexteInfoFromFichierJSONZip(nouveauZip, "info.json"));
             Assert.Equal("\"v0\"", ZipService.GetTexteInfoFromFichierJSONZip(nouveauZip + ".old", "info.json"));
+        }
+
+        [Fact]
+        public void JSON_NomSansDossierEcrit_EtUnObjetNulGardeLeFichier()
+        {
+            Assert.True(TelletiaJSON.SetObjetToFichierJSON("ok", "objet.json"));
+            Assert.Equal("\"ok\"", File.ReadAllText(Path.Combine(_Dossier, "objet.json")));
+            Assert.False(TelletiaJSON.SetObjetToFichierJSON<string>(null, "objet.json"));
+            Assert.Equal("\"ok\"", File.ReadAllText("objet.json"));
         }
     }
 }
