@@ -36,11 +36,11 @@ namespace QuabeTec {
 
                     byte[] tabComplement = GetTabOctetsAleatoires(tailleComplement);
                     byte[] tabChaineEnClairPlusComplement = new byte[tabComplement.Length + tabChaineEnClair.Length];
-                    for (int i1 = 0; i1 < tabComplement.Length; i1++) {
-                        tabChaineEnClairPlusComplement[i1] = tabComplement[i1];
+                    for (int i = 0; i < tabComplement.Length; i++) {
+                        tabChaineEnClairPlusComplement[i] = tabComplement[i];
                     }
-                    for (int i2 = 0; i2 < tabChaineEnClair.Length; i2++) {
-                        tabChaineEnClairPlusComplement[i2 + tabComplement.Length] = tabChaineEnClair[i2];
+                    for (int i = 0; i < tabChaineEnClair.Length; i++) {
+                        tabChaineEnClairPlusComplement[i + tabComplement.Length] = tabChaineEnClair[i];
                     }
                     tabChaineChiffree = Encrypte(tabChaineEnClairPlusComplement, tabMotDePasse);
                     chaineChiffreeBase64 = Convert.ToBase64String(tabChaineChiffree);
@@ -504,7 +504,7 @@ namespace QuabeTec {
         public static string FormatJson(string chaineJson, string chaineIndentation = null) {
             if (string.IsNullOrEmpty(chaineIndentation)) chaineIndentation = INDENTATION_CHAINE_JSON;
             int niveauCourant = 0;
-            bool isASCII = false;
+            bool isDansChaine = false;
             StringBuilder sb = new StringBuilder();
             for (int i = 0; i < chaineJson.Length; i++) {
                 var ch = chaineJson[i];
@@ -512,14 +512,14 @@ namespace QuabeTec {
                     case '[':
                     case '{':
                         sb.Append(ch);
-                        if (!isASCII) {
+                        if (!isDansChaine) {
                             sb.AppendLine();
                             Enumerable.Range(0, ++niveauCourant).ForEach(item => sb.Append(chaineIndentation));
                         }
                         break;
                     case ']':
                     case '}':
-                        if (!isASCII) {
+                        if (!isDansChaine) {
                             sb.AppendLine();
                             Enumerable.Range(0, --niveauCourant).ForEach(item => sb.Append(chaineIndentation));
                         }
@@ -530,18 +530,18 @@ namespace QuabeTec {
                         bool isEscape = false;
                         int k = i;
                         while (k > 0 && chaineJson[--k] == '\\') isEscape = !isEscape;
-                        if (!isEscape) isASCII = !isASCII;
+                        if (!isEscape) isDansChaine = !isDansChaine;
                         break;
                     case ',':
                         sb.Append(ch);
-                        if (!isASCII) {
+                        if (!isDansChaine) {
                             sb.AppendLine();
                             Enumerable.Range(0, niveauCourant).ForEach(item => sb.Append(chaineIndentation));
                         }
                         break;
                     case ':':
                         sb.Append(ch);
-                        if (!isASCII) sb.Append(" ");
+                        if (!isDansChaine) sb.Append(" ");
                         break;
                     default:
                         sb.Append(ch);

@@ -23,10 +23,10 @@ namespace QuabeTec
 
             try
             {
-                FileInfo fif = new FileInfo(fichierZip);
+                FileInfo infoFichierZip = new FileInfo(fichierZip);
 
                 // Example: "C:\in\lot.zip" is extracted into "C:\in\lot".
-                string dossierDestination = Path.Combine(fif.DirectoryName, Path.GetFileNameWithoutExtension(fichierZip));
+                string dossierDestination = Path.Combine(infoFichierZip.DirectoryName, Path.GetFileNameWithoutExtension(fichierZip));
 
                 // Deleting first avoids the IOException ExtractToDirectory raises when a file it
                 // writes already exists.
@@ -182,10 +182,10 @@ namespace QuabeTec
                     throw new IOException("L'entrée sort du dossier de destination : " + zipFichierAExtraire.FullName);
                 }
 
-                string dossierCrible = Path.GetDirectoryName(Path.GetFullPath(nomFichier));
+                string dossierCible = Path.GetDirectoryName(Path.GetFullPath(nomFichier));
                 // Creates every missing folder named in the entry path, so entries stored under
                 // sub-folders can be written.
-                Directory.CreateDirectory(dossierCrible);
+                Directory.CreateDirectory(dossierCible);
 
                 // Une entrée de dossier (Name vide) n'a que le dossier, créé ci-dessus
                 if (string.IsNullOrEmpty(zipFichierAExtraire.Name)) return true;
@@ -606,21 +606,21 @@ namespace QuabeTec
             ZipArchiveEntry entry = null;
 
             // Par défaut Mode Création
-            ZipArchiveMode zam = ZipArchiveMode.Create;
+            ZipArchiveMode modeArchivage = ZipArchiveMode.Create;
 
             // Si le fichier existe on se met en mode mise à jour
             if (File.Exists(nomFichierZip))
             {
-                zam = ZipArchiveMode.Update;
+                modeArchivage = ZipArchiveMode.Update;
             }
 
             // Crée l'archive ZIP dans le FileStream
             using (FileStream fs = new FileStream(nomFichierZip, FileMode.OpenOrCreate))  // FileStream est seul à pouvoir lire le contenu
             {
-                using (ZipArchive archive = new ZipArchive(fs, zam))
+                using (ZipArchive archive = new ZipArchive(fs, modeArchivage))
                 {
                     // En mode MAJ si le fichier existe on le supprime du ZIP pour le recréer ensuite
-                    if (zam == ZipArchiveMode.Update)
+                    if (modeArchivage == ZipArchiveMode.Update)
                     {
                         // Récupérer l'entry et la supprimer
                         entry = archive.Entries.Where(f => f.Name.ToUpper() == Path.GetFileName(nomFichierInfo).ToUpper()).FirstOrDefault();
@@ -641,7 +641,7 @@ namespace QuabeTec
                     }
 
                     // Tester s'il est dans la liste pour boolean valide ou non
-                    if (zam == ZipArchiveMode.Update)
+                    if (modeArchivage == ZipArchiveMode.Update)
                     {
                         // After rewriting, the entry is looked up again so that the result
                         // confirms it is present in the archive.

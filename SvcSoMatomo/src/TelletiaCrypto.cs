@@ -36,25 +36,25 @@ namespace SvcSoMatomo
                     tabMotDePasse = SHA256.Create().ComputeHash(tabMotDePasse);
 
                     // Détermination du nb d'octets à rajouter en entête de la chaine à cryter
-                    int tailleCompment = GetTailleComplement(tabMotDePasse);
+                    int tailleComplement = GetTailleComplement(tabMotDePasse);
 
                     // détermination de l'entête aléatoire de la chaine à crypter
-                    byte[] tabOctetsAleatoireComplement = GetTabOctetsAleatoires(tailleCompment);
+                    byte[] tabOctetsAleatoireComplement = GetTabOctetsAleatoires(tailleComplement);
 
                     // Ajout du tableau d'octets aléatoires : au début de la chaine en clair
-                    byte[] tabChaineEnClair2 = new byte[tabOctetsAleatoireComplement.Length + tabChaineEnClair.Length];
+                    byte[] tabChaineEnClairPlusComplement = new byte[tabOctetsAleatoireComplement.Length + tabChaineEnClair.Length];
 
                     for (int i = 0; i < tabOctetsAleatoireComplement.Length; i++)
                     {
-                        tabChaineEnClair2[i] = tabOctetsAleatoireComplement[i];
+                        tabChaineEnClairPlusComplement[i] = tabOctetsAleatoireComplement[i];
                     }
 
                     for (int i = 0; i < tabChaineEnClair.Length; i++)
                     {
-                        tabChaineEnClair2[i + tabOctetsAleatoireComplement.Length] = tabChaineEnClair[i];
+                        tabChaineEnClairPlusComplement[i + tabOctetsAleatoireComplement.Length] = tabChaineEnClair[i];
                     }
 
-                    tabChaineCryptee = Encrypte(tabChaineEnClair2, tabMotDePasse);
+                    tabChaineCryptee = Encrypte(tabChaineEnClairPlusComplement, tabMotDePasse);
                     chaineCryptee = Convert.ToBase64String(tabChaineCryptee);
                 }
                 catch (Exception ex)
@@ -95,14 +95,14 @@ namespace SvcSoMatomo
                     if (tabChaineEnClair != null)
                     {
                         // Détermination du nb d'octets ajoutés en entête de la chaine cryptée
-                        int tailleCompment = GetTailleComplement(tabMotDePasse);
+                        int tailleComplement = GetTailleComplement(tabMotDePasse);
 
                         // suppression de l'entête aléatoire de la chaine décryptée
-                        byte[] tabChaineEnClairFinale = new byte[tabChaineEnClair.Length - tailleCompment];
+                        byte[] tabChaineEnClairFinale = new byte[tabChaineEnClair.Length - tailleComplement];
 
-                        for (int i = tailleCompment; i < tabChaineEnClair.Length; i++)
+                        for (int i = tailleComplement; i < tabChaineEnClair.Length; i++)
                         {
-                            tabChaineEnClairFinale[i - tailleCompment] = tabChaineEnClair[i];
+                            tabChaineEnClairFinale[i - tailleComplement] = tabChaineEnClair[i];
                         }
 
                         chaineEnClair = Encoding.UTF8.GetString(tabChaineEnClairFinale);
