@@ -364,7 +364,7 @@ namespace QuabeTec
                         string version = os["Version"] as string;
                         if (!string.IsNullOrEmpty(version))
                         {
-                            return version ?? "";
+                            return version;
                         }
                     }
                 }
@@ -449,8 +449,7 @@ namespace QuabeTec
                     foreach (ManagementObject computerSystem in searcher.Get())
                     {
                         // La quantité totale de RAM est renvoyée en octets
-                        UInt64 totalRAM = (UInt64)computerSystem["TotalPhysicalMemory"];
-                        return totalRAM;
+                        return (UInt64)computerSystem["TotalPhysicalMemory"];
                     }
                 }
             }

@@ -754,8 +754,6 @@ namespace QuabeTec
             }
             catch (Exception ex)
             {
-
-                MethodBase methode = System.Reflection.MethodInfo.GetCurrentMethod();
                 Console.WriteLine("Erreur lors de la compression de la chaine : " + ex.Message);
             }
 
@@ -791,8 +789,6 @@ namespace QuabeTec
             }
             catch (Exception ex)
             {
-
-                MethodBase methode = System.Reflection.MethodInfo.GetCurrentMethod();
                 Console.WriteLine("Erreur lors de la décompression de la chaine : " + ex.Message);
             }
 
