@@ -12,7 +12,8 @@ using Xunit;
 namespace QuabeTec.Tests
 {
     /// <summary>
-    /// Jobs L1 à L4 par les points d'entrée DLLMatomo_* et DLLMatomoC_*, comme l'hôte les appelle.
+    /// Site, session, fichiers et réglages de la bibliothèque par les points d'entrée DLLMatomo_* et
+    /// DLLMatomoC_*, comme l'hôte les appelle.
     /// Chaque test part d'un dossier de file d'attente neuf et des réglages par défaut.
     /// </summary>
     public class BibliothequeTests

@@ -7,8 +7,9 @@ using Xunit;
 namespace QuabeTec.Tests
 {
     /// <summary>
-    /// Jobs L5, L6, S3 et S6 de bout en bout : la bibliothèque pilote le service par sc.exe (le
-    /// remplaçant, mis en tête du PATH), le service hébergé envoie au remplaçant de Matomo.
+    /// Administration et commandes du service de bout en bout : la bibliothèque pilote le service
+    /// par sc.exe (le remplaçant, mis en tête du PATH), le service hébergé envoie au remplaçant de
+    /// Matomo.
     /// </summary>
     public class ServiceControleTests : IClassFixture<ServeurMatomo>, IDisposable
     {

@@ -62,8 +62,8 @@ namespace QuabeTec.Tests
     }
 
     /// <summary>
-    /// Jobs S1 à S5 : le service envoie au remplaçant de Matomo les fichiers que la bibliothèque met
-    /// dans la file d'attente.
+    /// Cycle de vie, envoi, commandes, INI et traces : le service envoie au remplaçant de Matomo les
+    /// fichiers que la bibliothèque met dans la file d'attente.
     /// </summary>
     public class ServiceTests : IClassFixture<ServeurMatomo>, IDisposable
     {
